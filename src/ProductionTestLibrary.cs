@@ -260,10 +260,8 @@ namespace ProdTestLibNet
               ref deadPixelsInfo,
               ref config, ref result);
 
-            // The message says checkerboard even though this is the reset pixel test. Rely on the
-            // error code in the parentheses, not on the wording.
             if (rc != fpc_error_code.FPC_OK)
-                throw new Exception("Could not analyze checkerboard (" + rc + ")");
+                throw new Exception("Could not run reset pixel test (" + rc + ")");
         }
 
         public void InitGradientCheckerBoardTest(out fpc_gradient_checkerboard_config_t cbConfig, fpc_product_type_t product_type, ushort hwid)

@@ -1,0 +1,297 @@
+/*
+ * Stand-in for the native production test library `prodtestlib`, which can't be had here.
+ * It exports the entry points that ProductionTestLibrary declares and computes its results
+ * from the images it is given. It models one sensor: 16 x 16 pixels, 8 bits each, row-major.
+ * Structs are laid out as the C# declarations marshal them (src/NetStructWrapper.cs,
+ * src/Struct/StructProdTestLib.cs, FpcCCore's dead_pixels_info_t).
+ */
+#include <stdint.h>
+#include <stdlib.h>
+#include <string.h>
+
+/* fpc_error_code, in the order of src/Enums/Enums.cs */
+enum {
+    FPC_OK = 0, FPC_PT_GENERAL_ERROR, FPC_UNDEFINED_SENSOR, FPC_WRONG_CHECKERBOARD_TYPE,
+    FPC_IMAGE_QUALITY_SETTINGS_NOT_FOUND, FPC_INVALID_NUMBER_OF_LINES, FPC_IMAGE_QUALITY_ISSUE,
+    FPC_PROBE_OUT_OF_RANGE, FPC_INCORRECT_VALUE, FPC_ADC_CRITERIA_FAILED,
+    FPC_INPUT_PARAMETER_IS_NULL, FPC_PT_MALLOC_FAIL, FPC_PT_WRONG_INPUT_PARAMETER,
+    FPC_PT_PIXEL_POSITION_OUTSIDE_MASKED_IMAGE
+};
+
+/* fpc_checkerboard_error_type_t */
+enum {
+    FPC_TYPE1_MEDIAN_ERROR = 1 << 0, FPC_TYPE2_MEDIAN_ERROR = 1 << 1,
+    FPC_NBR_DEAD_PIXEL_ERROR = 1 << 2, FPC_NBR_DEAD_PIXEL_FD_ERROR = 1 << 3,
+    FPC_HISTOGRAM_MEDIAN_ERROR = 22
+};
+
+/* fpc_checkerboard_t */
+enum {
+    FPC_IMAGE_TEST_CHESS = 3, FPC_IMAGE_TEST_CHESS_INV = 4,
+    FPC_IMAGE_TEST_WHITE = 5, FPC_IMAGE_TEST_BLACK = 6
+};
+
+#define FPC_PRODUCT_TYPE_UNDEFINED 0
+#define SENSOR_HEIGHT 16
+#define SENSOR_WIDTH 16
+#define MAX_SIDE 256
+
+typedef struct {
+    uint16_t *dead_pixels_index_list;
+    int32_t is_initialized;
+    uint16_t list_max_size;
+    uint16_t num_dead_pixels;
+} dead_pixels_info_t;
+
+/* The fields that fpc_checkerboard_config_t and fpc_gradient_checkerboard_config_t begin with. */
+typedef struct {
+    uint32_t area_height, area_width, pixel_count;
+    uint32_t sub_area_height, sub_area_width, sub_area_nbr_rows, sub_area_nbr_cols;
+    uint8_t sub_areas_row[4], sub_areas_col[4]; /* start row and column of each sub-area */
+    uint32_t max_deviation, pixel_errors_upper_limit, sub_areas_errors_upper_limit;
+} cb_geometry_t;
+
+/* A median window: CB_/ICB_ typeN_median_min and _max. */
+typedef struct { uint32_t min, max; } median_window_t;
+
+typedef struct {
+    cb_geometry_t g;
+    median_window_t window[2][2]; /* [CB, ICB][type1, type2] */
+} fpc_checkerboard_config_t;
+
+typedef struct {
+    uint32_t pixel_errors, sub_area_errors;
+    uint32_t type1_median, type2_median, type1_mean, type2_mean;
+    uint32_t type1_deviation_max, type2_deviation_max;
+    uint32_t result;
+    uint8_t pass;
+    uint8_t pixel_errors_per_row[256];
+    uint8_t pixel_errors_per_col[256];
+} fpc_checkerboard_result_t;
+
+/* Adds a pixel index to a dead pixel list once, up to capacity entries. */
+static void dead_pixel_add(dead_pixels_info_t *list, uint32_t capacity, uint32_t index)
+{
+    uint32_t i;
+    if (!list)
+        return;
+    for (i = 0; i < list->num_dead_pixels; i++)
+        if (list->dead_pixels_index_list[i] == index)
+            return;
+    if (list->num_dead_pixels < capacity)
+        list->dead_pixels_index_list[list->num_dead_pixels++] = (uint16_t)index;
+}
+
+/* *list is the given list emptied, or NULL where none is given or it is not in use. */
+static int dead_pixel_list(dead_pixels_info_t *given, dead_pixels_info_t **list)
+{
+    *list = NULL;
+    if (!given || !given->is_initialized)
+        return FPC_OK;
+    if (!given->dead_pixels_index_list)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    given->num_dead_pixels = 0;
+    *list = given;
+    return FPC_OK;
+}
+
+/* Median of the values counted in hist, n of them. */
+static uint32_t hist_median(const uint32_t hist[256], uint32_t n)
+{
+    uint32_t v, seen = 0;
+    for (v = 0; v < 256; v++) {
+        seen += hist[v];
+        if (seen > n / 2)
+            return v;
+    }
+    return 0;
+}
+
+/* Pixel (r, c) is type1 (0) where r + c is even, type2 (1) otherwise. */
+#define PIXEL_TYPE(r, c) (((r) + (c)) & 1u)
+
+typedef struct {
+    uint32_t slots;
+    uint32_t median[2][MAX_SIDE]; /* per type, per slot of rows */
+    uint32_t mean[2], deviation_max[2];
+    uint32_t pixel_errors, sub_area_errors, dead_pixel_flags;
+    uint8_t errors_per_row[MAX_SIDE], errors_per_col[MAX_SIDE];
+} cb_analysis_t;
+
+/*
+ * The checkerboard computation: each type's median per slot of slot_length rows, each pixel's
+ * deviation from its type's median in its slot, the pixel errors (deviation above
+ * max_deviation), the sub-areas holding one, and the dead pixel flags.
+ */
+static int cb_analyse(const uint8_t *image, const cb_geometry_t *g, uint32_t slot_length,
+                      cb_analysis_t *a, dead_pixels_info_t *list, uint32_t capacity)
+{
+    uint32_t r, c, t, s, k, h = g->area_height, w = g->area_width;
+    uint64_t sum[2] = {0, 0};
+    uint32_t n_all[2] = {0, 0};
+    uint8_t *is_error;
+
+    if (h == 0 || w == 0 || h > MAX_SIDE || w > MAX_SIDE || slot_length == 0)
+        return FPC_PT_WRONG_INPUT_PARAMETER;
+    is_error = calloc((size_t)h * w, 1);
+    if (!is_error)
+        return FPC_PT_MALLOC_FAIL;
+    memset(a, 0, sizeof *a);
+    a->slots = (h + slot_length - 1) / slot_length;
+    for (s = 0; s < a->slots; s++) {
+        uint32_t hist[2][256], n[2] = {0, 0};
+        memset(hist, 0, sizeof hist);
+        for (r = s * slot_length; r < h && r < (s + 1) * slot_length; r++)
+            for (c = 0; c < w; c++) {
+                t = PIXEL_TYPE(r, c);
+                hist[t][image[r * w + c]]++;
+                n[t]++;
+                sum[t] += image[r * w + c];
+            }
+        for (t = 0; t < 2; t++) {
+            a->median[t][s] = hist_median(hist[t], n[t]);
+            n_all[t] += n[t];
+        }
+    }
+    for (t = 0; t < 2; t++)
+        a->mean[t] = n_all[t] ? (uint32_t)(sum[t] / n_all[t]) : 0;
+
+    for (r = 0; r < h; r++)
+        for (c = 0; c < w; c++) {
+            uint32_t median = a->median[PIXEL_TYPE(r, c)][r / slot_length];
+            uint32_t p = image[r * w + c];
+            uint32_t deviation = p > median ? p - median : median - p;
+            t = PIXEL_TYPE(r, c);
+            if (deviation > a->deviation_max[t])
+                a->deviation_max[t] = deviation;
+            if (deviation <= g->max_deviation)
+                continue;
+            is_error[r * w + c] = 1;
+            a->pixel_errors++;
+            if (a->errors_per_row[r] < 255)
+                a->errors_per_row[r]++;
+            if (a->errors_per_col[c] < 255)
+                a->errors_per_col[c]++;
+            dead_pixel_add(list, capacity, r * w + c);
+        }
+
+    for (k = 0; k < g->sub_area_nbr_rows * g->sub_area_nbr_cols && k < 4; k++) {
+        int found = 0;
+        for (r = g->sub_areas_row[k]; r < h && r < g->sub_areas_row[k] + g->sub_area_height && !found; r++)
+            for (c = g->sub_areas_col[k]; c < w && c < g->sub_areas_col[k] + g->sub_area_width && !found; c++)
+                found = is_error[r * w + c];
+        a->sub_area_errors += found;
+    }
+    free(is_error);
+
+    if (a->pixel_errors > g->pixel_errors_upper_limit)
+        a->dead_pixel_flags |= FPC_NBR_DEAD_PIXEL_ERROR;
+    if (a->sub_area_errors > g->sub_areas_errors_upper_limit)
+        a->dead_pixel_flags |= FPC_NBR_DEAD_PIXEL_FD_ERROR;
+    return FPC_OK;
+}
+
+/* The median windows that select_test checks, or NULL for WHITE and BLACK; -1 when unknown. */
+static int median_windows(int select_test, median_window_t window[2][2], median_window_t **out)
+{
+    switch (select_test) {
+    case FPC_IMAGE_TEST_CHESS: *out = window[0]; return 0;
+    case FPC_IMAGE_TEST_CHESS_INV: *out = window[1]; return 0;
+    case FPC_IMAGE_TEST_WHITE:
+    case FPC_IMAGE_TEST_BLACK: *out = NULL; return 0;
+    default: return -1;
+    }
+}
+
+/* TYPE1 or TYPE2_MEDIAN_ERROR for a median outside its type's window. */
+static uint32_t median_flags(const median_window_t *window, uint32_t type, uint32_t median)
+{
+    if (!window || (median >= window[type].min && median <= window[type].max))
+        return 0;
+    return type == 0 ? FPC_TYPE1_MEDIAN_ERROR : FPC_TYPE2_MEDIAN_ERROR;
+}
+
+/* The modelled sensor's geometry, 2 x 2 sub-areas, and its default limits. */
+static void init_geometry(cb_geometry_t *g)
+{
+    uint32_t k;
+    g->area_height = SENSOR_HEIGHT;
+    g->area_width = SENSOR_WIDTH;
+    g->pixel_count = SENSOR_HEIGHT * SENSOR_WIDTH;
+    g->sub_area_nbr_rows = 2;
+    g->sub_area_nbr_cols = 2;
+    g->sub_area_height = SENSOR_HEIGHT / 2;
+    g->sub_area_width = SENSOR_WIDTH / 2;
+    for (k = 0; k < 4; k++) {
+        g->sub_areas_row[k] = (uint8_t)(k / 2 * g->sub_area_height);
+        g->sub_areas_col[k] = (uint8_t)(k % 2 * g->sub_area_width);
+    }
+    g->max_deviation = 40;
+    g->pixel_errors_upper_limit = 2;
+    g->sub_areas_errors_upper_limit = 1;
+}
+
+/* CB_: type1 dark, type2 bright; ICB_ the other way round. */
+static void init_windows(median_window_t window[2][2])
+{
+    const median_window_t dark = {0, 80}, bright = {170, 255};
+    window[0][0] = dark;
+    window[0][1] = bright;
+    window[1][0] = bright;
+    window[1][1] = dark;
+}
+
+int init_checkerboard_test(fpc_checkerboard_config_t *config, int product_type, uint16_t hwid)
+{
+    (void)hwid;
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(config, 0, sizeof *config);
+    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
+        return FPC_UNDEFINED_SENSOR;
+    init_geometry(&config->g);
+    init_windows(config->window);
+    return FPC_OK;
+}
+
+/* checkerboard_test's computation, the dead pixel list already chosen. */
+static int cb_test(const uint8_t *image, int select_test, fpc_checkerboard_config_t *config,
+                   fpc_checkerboard_result_t *result, dead_pixels_info_t *list, uint32_t capacity)
+{
+    cb_analysis_t a;
+    median_window_t *window;
+    int rc;
+
+    if (!image || !config || !result)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(result, 0, sizeof *result);
+    if (median_windows(select_test, config->window, &window) < 0)
+        return FPC_WRONG_CHECKERBOARD_TYPE;
+    rc = cb_analyse(image, &config->g, config->g.area_height, &a, list, capacity);
+    if (rc != FPC_OK)
+        return rc;
+    result->pixel_errors = a.pixel_errors;
+    result->sub_area_errors = a.sub_area_errors;
+    result->type1_median = a.median[0][0];
+    result->type2_median = a.median[1][0];
+    result->type1_mean = a.mean[0];
+    result->type2_mean = a.mean[1];
+    result->type1_deviation_max = a.deviation_max[0];
+    result->type2_deviation_max = a.deviation_max[1];
+    result->result = a.dead_pixel_flags | median_flags(window, 0, a.median[0][0])
+                     | median_flags(window, 1, a.median[1][0]);
+    result->pass = result->result == 0;
+    memcpy(result->pixel_errors_per_row, a.errors_per_row, sizeof a.errors_per_row);
+    memcpy(result->pixel_errors_per_col, a.errors_per_col, sizeof a.errors_per_col);
+    return FPC_OK;
+}
+
+int checkerboard_test(const uint8_t *image, int select_test, fpc_checkerboard_config_t *config,
+                      fpc_checkerboard_result_t *result, dead_pixels_info_t *dead_pixels_list)
+{
+    dead_pixels_info_t *list;
+    int rc = dead_pixel_list(dead_pixels_list, &list);
+    if (rc != FPC_OK)
+        return rc;
+    return cb_test(image, select_test, config, result, list, list ? list->list_max_size : 0);
+}
