@@ -60,6 +60,13 @@ typedef struct {
 } fpc_checkerboard_config_t;
 
 typedef struct {
+    cb_geometry_t g;
+    uint32_t histogram_slot_length; /* rows per slot */
+    median_window_t window[2][2];
+    uint8_t histogram_deviation;
+} fpc_gradient_checkerboard_config_t;
+
+typedef struct {
     uint32_t pixel_errors, sub_area_errors;
     uint32_t type1_median, type2_median, type1_mean, type2_mean;
     uint32_t type1_deviation_max, type2_deviation_max;
@@ -68,6 +75,14 @@ typedef struct {
     uint8_t pixel_errors_per_row[256];
     uint8_t pixel_errors_per_col[256];
 } fpc_checkerboard_result_t;
+
+typedef struct {
+    uint32_t pixel_errors, sub_area_errors, type1_deviation_max, type2_deviation_max;
+    uint8_t type1_min_histogram_median, type2_min_histogram_median;
+    uint8_t type1_max_histogram_median, type2_max_histogram_median;
+    uint32_t result;
+    int32_t pass;
+} fpc_gradient_checkerboard_result_t;
 
 /* Adds a pixel index to a dead pixel list once, up to capacity entries. */
 static void dead_pixel_add(dead_pixels_info_t *list, uint32_t capacity, uint32_t index)
@@ -294,4 +309,86 @@ int checkerboard_test(const uint8_t *image, int select_test, fpc_checkerboard_co
     if (rc != FPC_OK)
         return rc;
     return cb_test(image, select_test, config, result, list, list ? list->list_max_size : 0);
+}
+
+/* The first image is tested as CHESS, the second as CHESS_INV; the list gets both's errors. */
+int checkerboard_combined_test(const uint8_t *image, const uint8_t *image_inverted,
+                               dead_pixels_info_t *dead_pixels_list, uint16_t dead_pixels_list_size,
+                               fpc_checkerboard_config_t *config, fpc_checkerboard_result_t *result,
+                               fpc_checkerboard_result_t *result_inverted)
+{
+    int rc;
+    if (!dead_pixels_list || !dead_pixels_list->dead_pixels_index_list)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    dead_pixels_list->num_dead_pixels = 0;
+    rc = cb_test(image, FPC_IMAGE_TEST_CHESS, config, result, dead_pixels_list, dead_pixels_list_size);
+    if (rc != FPC_OK)
+        return rc;
+    return cb_test(image_inverted, FPC_IMAGE_TEST_CHESS_INV, config, result_inverted,
+                   dead_pixels_list, dead_pixels_list_size);
+}
+
+int init_gradient_checkerboard_test(fpc_gradient_checkerboard_config_t *config, int product_type,
+                                    uint16_t hwid)
+{
+    (void)hwid;
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(config, 0, sizeof *config);
+    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
+        return FPC_UNDEFINED_SENSOR;
+    init_geometry(&config->g);
+    init_windows(config->window);
+    config->histogram_slot_length = 4;
+    config->histogram_deviation = 40;
+    return FPC_OK;
+}
+
+/* As checkerboard_test, with each type's median taken per slot of histogram_slot_length rows. */
+int gradient_checkerboard_test(const uint8_t *image, int select_test,
+                               fpc_gradient_checkerboard_config_t *config,
+                               fpc_gradient_checkerboard_result_t *result,
+                               dead_pixels_info_t *dead_pixels_list)
+{
+    cb_analysis_t a;
+    median_window_t *window;
+    dead_pixels_info_t *list;
+    uint32_t t, s, lowest[2], highest[2];
+    int rc;
+
+    if (!image || !config || !result)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(result, 0, sizeof *result);
+    if (median_windows(select_test, config->window, &window) < 0)
+        return FPC_WRONG_CHECKERBOARD_TYPE;
+    rc = dead_pixel_list(dead_pixels_list, &list);
+    if (rc == FPC_OK)
+        rc = cb_analyse(image, &config->g, config->histogram_slot_length, &a, list,
+                        list ? list->list_max_size : 0);
+    if (rc != FPC_OK)
+        return rc;
+
+    result->result = a.dead_pixel_flags;
+    for (t = 0; t < 2; t++) {
+        lowest[t] = highest[t] = a.median[t][0];
+        for (s = 0; s < a.slots; s++) {
+            if (a.median[t][s] < lowest[t])
+                lowest[t] = a.median[t][s];
+            if (a.median[t][s] > highest[t])
+                highest[t] = a.median[t][s];
+            result->result |= median_flags(window, t, a.median[t][s]);
+        }
+        if (highest[t] - lowest[t] > config->histogram_deviation)
+            result->result |= FPC_HISTOGRAM_MEDIAN_ERROR;
+    }
+    result->pixel_errors = a.pixel_errors;
+    result->sub_area_errors = a.sub_area_errors;
+    result->type1_deviation_max = a.deviation_max[0];
+    result->type2_deviation_max = a.deviation_max[1];
+    result->type1_min_histogram_median = (uint8_t)lowest[0];
+    result->type2_min_histogram_median = (uint8_t)lowest[1];
+    result->type1_max_histogram_median = (uint8_t)highest[0];
+    result->type2_max_histogram_median = (uint8_t)highest[1];
+    result->pass = result->result == 0;
+    return FPC_OK;
 }

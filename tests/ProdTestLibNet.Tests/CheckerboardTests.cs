@@ -11,7 +11,7 @@ public unsafe class CheckerboardTests
     internal const fpc_product_type_t Sensor = fpc_product_type_t.FPC_PRODUCT_TYPE_SENSOR_16X16;
     private readonly ProductionTestLibrary _lib = new ProductionTestLibrary();
 
-    private class Bitmap : IFpcBitmap
+    internal class Bitmap : IFpcBitmap
     {
         public byte[] Pixels { get; init; }
     }
