@@ -5,6 +5,7 @@
  * Structs are laid out as the C# declarations marshal them (src/NetStructWrapper.cs,
  * src/Struct/StructProdTestLib.cs, FpcCCore's dead_pixels_info_t).
  */
+#include <math.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -32,6 +33,8 @@ enum {
 };
 
 #define FPC_PRODUCT_TYPE_UNDEFINED 0
+#define FPC_COMPANION_CHIP_UNDEFINED 0
+#define COMPANION_CHIP_VDD_TX 3.3 /* the modelled companion chip's TX supply, volts */
 #define SENSOR_HEIGHT 16
 #define SENSOR_WIDTH 16
 #define MAX_SIDE 256
@@ -390,5 +393,245 @@ int gradient_checkerboard_test(const uint8_t *image, int select_test,
     result->type1_max_histogram_median = (uint8_t)highest[0];
     result->type2_max_histogram_median = (uint8_t)highest[1];
     result->pass = result->result == 0;
+    return FPC_OK;
+}
+
+typedef struct {
+    int32_t mHorEdgeDisToCenter, mVerEdgeDisToCenter, mBlackAreaWidth, mNWindow, mNWindowCrop;
+    int32_t mNLines, mRefVerEdge, mRefHorEdge, mAddPixelsSearchRange;
+    float mThreshold, mLRRThreshold, mAlignmentThreshold;
+    int32_t mEnableAlignmentEst, mEnableMinimumSubregionCheck, mNGroups;
+} ImageQualitySettings_t;
+
+typedef struct {
+    ImageQualitySettings_t image_quality_settings;
+    const uint8_t *template_image;
+    uint32_t template_height, template_width;
+    const uint8_t *refline1, *refline2;
+} fpc_imagequality_config_t;
+
+typedef struct {
+    float CoatValue1, CoatValue2, CoatValue3, CoatValue4;
+    float LlrSubAreas[8];
+    float Value1SubAreas[8];
+    uint8_t pass;
+} fpc_imagequality_result_t;
+
+int init_image_quality_test(fpc_imagequality_config_t *config, int product_type)
+{
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(config, 0, sizeof *config);
+    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
+        return FPC_IMAGE_QUALITY_SETTINGS_NOT_FOUND;
+    config->image_quality_settings.mNLines = SENSOR_HEIGHT;
+    config->image_quality_settings.mThreshold = 10.0f;
+    config->image_quality_settings.mLRRThreshold = 0.0f;
+    config->template_height = SENSOR_HEIGHT;
+    config->template_width = SENSOR_WIDTH;
+    return FPC_OK;
+}
+
+/* The first mNLines rows of image and template, compared in 8 strips of columns. */
+int prod_test_image_quality(const uint8_t *image, fpc_imagequality_config_t *config,
+                            fpc_imagequality_result_t *result)
+{
+    const ImageQualitySettings_t *q;
+    uint32_t i, r, c, w;
+
+    if (!image || !config || !result || !config->template_image)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(result, 0, sizeof *result);
+    q = &config->image_quality_settings;
+    w = config->template_width;
+    if (q->mNLines < 1 || (uint32_t)q->mNLines > config->template_height)
+        return FPC_INVALID_NUMBER_OF_LINES;
+    result->pass = 1;
+    for (i = 0; i < 8; i++) {
+        uint32_t first = i * w / 8, end = (i + 1) * w / 8, n = (end - first) * q->mNLines;
+        double sum = 0;
+        for (r = 0; r < (uint32_t)q->mNLines; r++)
+            for (c = first; c < end; c++)
+                sum += abs((int)image[r * w + c] - (int)config->template_image[r * w + c]);
+        result->Value1SubAreas[i] = n ? (float)(sum / n) : 0.0f;
+        result->LlrSubAreas[i] = logf((q->mThreshold + 1) / (result->Value1SubAreas[i] + 1));
+        if (result->LlrSubAreas[i] < q->mLRRThreshold)
+            result->pass = 0;
+    }
+    result->CoatValue1 = (result->Value1SubAreas[0] + result->Value1SubAreas[1]) / 2;
+    result->CoatValue2 = (result->Value1SubAreas[2] + result->Value1SubAreas[3]) / 2;
+    result->CoatValue3 = (result->Value1SubAreas[4] + result->Value1SubAreas[5]) / 2;
+    result->CoatValue4 = (result->Value1SubAreas[6] + result->Value1SubAreas[7]) / 2;
+    return FPC_OK;
+}
+
+typedef struct {
+    uint8_t pixel_gain, max_pixel_gain;
+} fpc_pxl_ctrl_info_t;
+
+typedef struct {
+    double min, min5, median, max5, max, vdd_tx, uniformity_level, signal_strength;
+    uint32_t capacitance_size;
+    uint8_t *capacitance_image;
+    float *capacitance_image_float;
+} fpc_capacitance_result_t;
+
+typedef struct {
+    float blob_threshold;
+    uint32_t max_number_of_blob_pixels;
+} fpc_blob_config_t;
+
+typedef struct {
+    uint32_t number_of_blob_pixels;
+    uint8_t *detection_image, *blob_image;
+    uint32_t width, height;
+    uint8_t pass;
+} fpc_blob_result_t;
+
+/* Buffers that results point to: the stand-in's own, reused from call to call. */
+static struct own_buffer { void *data; size_t size; }
+    capacitance_image, capacitance_image_float, detection_image, blob_image;
+
+static void *own_buffer(struct own_buffer *b, size_t size)
+{
+    if (size > b->size) {
+        void *data = realloc(b->data, size);
+        if (!data)
+            return NULL;
+        b->data = data;
+        b->size = size;
+    }
+    return b->data;
+}
+
+static int compare_float(const void *a, const void *b)
+{
+    float x = *(const float *)a, y = *(const float *)b;
+    return (x > y) - (x < y);
+}
+
+/* A sorted copy of n floats, to be freed by the caller; NULL where it can't be had. */
+static float *sorted_copy(const float *values, size_t n)
+{
+    float *sorted = malloc(n * sizeof *sorted);
+    if (sorted) {
+        memcpy(sorted, values, n * sizeof *sorted);
+        qsort(sorted, n, sizeof *sorted, compare_float);
+    }
+    return sorted;
+}
+
+int calculate_capacitance(const uint8_t *white_image, const uint8_t *painted_image, int companion_type,
+                          fpc_pxl_ctrl_info_t pxl_ctrl_info, int image_size,
+                          fpc_capacitance_result_t *result)
+{
+    uint8_t *image;
+    float *image_float, *sorted;
+    size_t i, n = (size_t)image_size, uniform = 0;
+
+    if (!white_image || !painted_image || !result)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(result, 0, sizeof *result);
+    if (image_size <= 0 || companion_type == FPC_COMPANION_CHIP_UNDEFINED)
+        return FPC_PT_WRONG_INPUT_PARAMETER;
+    if (pxl_ctrl_info.pixel_gain == 0 || pxl_ctrl_info.pixel_gain > pxl_ctrl_info.max_pixel_gain)
+        return FPC_INCORRECT_VALUE;
+    image = own_buffer(&capacitance_image, n);
+    image_float = own_buffer(&capacitance_image_float, n * sizeof(float));
+    if (!image || !image_float)
+        return FPC_PT_MALLOC_FAIL;
+    for (i = 0; i < n; i++) {
+        float v = ((float)white_image[i] - painted_image[i]) * pxl_ctrl_info.max_pixel_gain
+                  / pxl_ctrl_info.pixel_gain;
+        image_float[i] = v;
+        image[i] = v <= 0 ? 0 : v >= 255 ? 255 : (uint8_t)lroundf(v);
+    }
+    sorted = sorted_copy(image_float, n);
+    if (!sorted)
+        return FPC_PT_MALLOC_FAIL;
+    result->min = sorted[0];
+    result->min5 = sorted[(n - 1) * 5 / 100];
+    result->median = sorted[n / 2];
+    result->max5 = sorted[(n - 1) * 95 / 100];
+    result->max = sorted[n - 1];
+    free(sorted);
+    for (i = 0; i < n; i++)
+        uniform += fabs(image_float[i] - result->median) <= 0.1 * fabs(result->median);
+    result->vdd_tx = COMPANION_CHIP_VDD_TX;
+    result->uniformity_level = 100.0 * uniform / n;
+    result->signal_strength = 100.0 * result->median / 255;
+    result->capacitance_size = (uint32_t)n;
+    result->capacitance_image = image;
+    result->capacitance_image_float = image_float;
+    return FPC_OK;
+}
+
+int init_blob_test(fpc_blob_config_t *config)
+{
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    config->blob_threshold = 0.2f;
+    config->max_number_of_blob_pixels = 30;
+    return FPC_OK;
+}
+
+/* Whether an initialised dead pixel list holds index. */
+static int is_dead_pixel(const dead_pixels_info_t *list, uint32_t index)
+{
+    uint32_t i;
+    for (i = 0; list->is_initialized && i < list->num_dead_pixels; i++)
+        if (list->dead_pixels_index_list[i] == index)
+            return 1;
+    return 0;
+}
+
+int calculate_blob(const float *capacitance_float, uint32_t width, uint32_t height,
+                   fpc_blob_config_t *config, fpc_blob_result_t *result,
+                   dead_pixels_info_t *dead_pixel_info)
+{
+    uint8_t *detection, *blob;
+    float *sorted, median;
+    uint32_t i, r, c, n = width * height;
+
+    if (!capacitance_float || !config || !result || !dead_pixel_info)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(result, 0, sizeof *result);
+    if (n == 0)
+        return FPC_PT_WRONG_INPUT_PARAMETER;
+    if (dead_pixel_info->is_initialized && !dead_pixel_info->dead_pixels_index_list)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    for (i = 0; dead_pixel_info->is_initialized && i < dead_pixel_info->num_dead_pixels; i++)
+        if (dead_pixel_info->dead_pixels_index_list[i] >= n)
+            return FPC_PT_PIXEL_POSITION_OUTSIDE_MASKED_IMAGE;
+    detection = own_buffer(&detection_image, n);
+    blob = own_buffer(&blob_image, n);
+    sorted = sorted_copy(capacitance_float, n);
+    if (!detection || !blob || !sorted) {
+        free(sorted);
+        return FPC_PT_MALLOC_FAIL;
+    }
+    median = sorted[n / 2];
+    free(sorted);
+    memset(detection, 0, n);
+    memset(blob, 0, n);
+    for (i = 0; i < n; i++)
+        if (!is_dead_pixel(dead_pixel_info, i)
+            && fabsf(capacitance_float[i] - median) > config->blob_threshold * fabsf(median))
+            detection[i] = 0xff;
+    /* Each detection grows by 2 pixels on each side. */
+    for (i = 0; i < n; i++) {
+        if (!detection[i])
+            continue;
+        for (r = i / width < 2 ? 0 : i / width - 2; r <= i / width + 2 && r < height; r++)
+            for (c = i % width < 2 ? 0 : i % width - 2; c <= i % width + 2 && c < width; c++)
+                blob[r * width + c] = 0xff;
+    }
+    for (i = 0; i < n; i++)
+        result->number_of_blob_pixels += blob[i] != 0;
+    result->detection_image = detection;
+    result->blob_image = blob;
+    result->width = width;
+    result->height = height;
+    result->pass = result->number_of_blob_pixels <= config->max_number_of_blob_pixels;
     return FPC_OK;
 }
