@@ -4,6 +4,8 @@
  * from the images it is given. It models one sensor: 16 x 16 pixels, 8 bits each, row-major.
  * Structs are laid out as the C# declarations marshal them (src/NetStructWrapper.cs,
  * src/Struct/StructProdTestLib.cs, FpcCCore's dead_pixels_info_t).
+ * adc_test's BWE data are n_adc_group_count groups of 8 float readings, group after group:
+ * the reading of ADC a in group g is at g x 8 + a.
  */
 #include <math.h>
 #include <stdint.h>
@@ -633,5 +635,199 @@ int calculate_blob(const float *capacitance_float, uint32_t width, uint32_t heig
     result->width = width;
     result->height = height;
     result->pass = result->number_of_blob_pixels <= config->max_number_of_blob_pixels;
+    return FPC_OK;
+}
+
+/* AdcTestErrorType and AdcTestCriteriaType (src/Enums/Enums.cs) */
+typedef struct {
+    int32_t adcTestCriteria, adcIndex, bweIndex;
+    float adcValue, boundaryValue;
+    uint8_t saturated;
+} adc_test_error_t;
+
+enum { ADC_DCVA_LOWER, ADC_DCVA_UPPER, ADC_DCVR_UPPER, ADC_SATURATED };
+
+/* The modelled sensor's ADC: readings a group, full scale, DCVA bounds, DCVR bound. */
+#define ADC_GROUP_SIZE 8
+#define ADC_FULL_SCALE 1023.0f
+#define ADC_DCVA_LOWER_BOUND 100.0f
+#define ADC_DCVA_UPPER_BOUND 900.0f
+#define ADC_DCVR_UPPER_BOUND 50.0f
+
+/* A group's first fault, checked in criteria order; 0 where it has none. */
+static int adc_group_fault(const float *v, adc_test_error_t *e)
+{
+    int a, lowest = 0, highest = 0;
+    for (a = 0; a < ADC_GROUP_SIZE; a++)
+        if (v[a] >= ADC_FULL_SCALE) {
+            *e = (adc_test_error_t){ADC_SATURATED, a, 0, v[a], ADC_FULL_SCALE, 1};
+            return 1;
+        }
+    for (a = 0; a < ADC_GROUP_SIZE; a++)
+        if (v[a] < ADC_DCVA_LOWER_BOUND) {
+            *e = (adc_test_error_t){ADC_DCVA_LOWER, a, 0, v[a], ADC_DCVA_LOWER_BOUND, 0};
+            return 1;
+        }
+    for (a = 0; a < ADC_GROUP_SIZE; a++) {
+        if (v[a] > ADC_DCVA_UPPER_BOUND) {
+            *e = (adc_test_error_t){ADC_DCVA_UPPER, a, 0, v[a], ADC_DCVA_UPPER_BOUND, 0};
+            return 1;
+        }
+        lowest = v[a] < v[lowest] ? a : lowest;
+        highest = v[a] > v[highest] ? a : highest;
+    }
+    /* The range is given at the group's highest reading, against the highest it may be. */
+    if (v[highest] - v[lowest] > ADC_DCVR_UPPER_BOUND) {
+        *e = (adc_test_error_t){ADC_DCVR_UPPER, highest, 0, v[highest],
+                                v[lowest] + ADC_DCVR_UPPER_BOUND, 0};
+        return 1;
+    }
+    return 0;
+}
+
+int adc_test(const float *bwe_data, int product_type, uint16_t hwid, uint32_t n_adc_group_count,
+             adc_test_error_t *errors)
+{
+    uint32_t g, failed = 0;
+    (void)hwid;
+    if (!bwe_data || !errors)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
+        return FPC_UNDEFINED_SENSOR;
+    for (g = 0; g < n_adc_group_count; g++)
+        if (adc_group_fault(bwe_data + (size_t)g * ADC_GROUP_SIZE, &errors[failed])) {
+            errors[failed].bweIndex = (int32_t)g;
+            failed++;
+        }
+    return failed ? FPC_ADC_CRITERIA_FAILED : FPC_OK;
+}
+
+typedef struct {
+    uint16_t lower_limit_from_median, higer_limit_from_median, reset_error_upper_limit;
+} reset_pixel_config_t;
+
+typedef struct {
+    uint8_t median;
+    uint16_t pixels_outside_limit, pixels_under_limit, pixels_over_limit, min_value, max_value;
+    uint8_t pass;
+} reset_pixels_result_t;
+
+int init_reset_pixel_test(reset_pixel_config_t *config)
+{
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    config->lower_limit_from_median = 30;
+    config->higer_limit_from_median = 30;
+    config->reset_error_upper_limit = 2;
+    return FPC_OK;
+}
+
+/* The image is the modelled sensor's: the call carries no size. */
+int reset_pixel_test(const uint8_t *image, dead_pixels_info_t *dead_pixels_list,
+                     reset_pixel_config_t *config, reset_pixels_result_t *result)
+{
+    uint32_t hist[256] = {0}, i, n = SENSOR_HEIGHT * SENSOR_WIDTH;
+    dead_pixels_info_t *list;
+    int rc;
+
+    if (!image || !config || !result)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    rc = dead_pixel_list(dead_pixels_list, &list);
+    if (rc != FPC_OK)
+        return rc;
+    memset(result, 0, sizeof *result);
+    result->min_value = 255;
+    for (i = 0; i < n; i++) {
+        hist[image[i]]++;
+        result->min_value = image[i] < result->min_value ? image[i] : result->min_value;
+        result->max_value = image[i] > result->max_value ? image[i] : result->max_value;
+    }
+    result->median = (uint8_t)hist_median(hist, n);
+    for (i = 0; i < n; i++) {
+        int under = image[i] + config->lower_limit_from_median < result->median;
+        int over = image[i] > result->median + config->higer_limit_from_median;
+        result->pixels_under_limit += under;
+        result->pixels_over_limit += over;
+        if (under || over)
+            dead_pixel_add(list, list ? list->list_max_size : 0, i);
+    }
+    result->pixels_outside_limit = result->pixels_under_limit + result->pixels_over_limit;
+    result->pass = result->pixels_outside_limit <= config->reset_error_upper_limit;
+    return FPC_OK;
+}
+
+typedef struct {
+    uint32_t area_height, area_width, pixel_count;
+    double mismatch_weight, top_noise_weight, bottom_noise_weight, slope_weight;
+} fpc_pixel_calibration_config_t;
+
+typedef struct {
+    double performance_indicator, mismatch, top_noise, bottom_noise, slope;
+} fpc_pixel_calibration_result_t;
+
+int init_pixel_calibration_test(fpc_pixel_calibration_config_t *config, int product_type)
+{
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(config, 0, sizeof *config);
+    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
+        return FPC_UNDEFINED_SENSOR;
+    config->area_height = SENSOR_HEIGHT;
+    config->area_width = SENSOR_WIDTH;
+    config->pixel_count = SENSOR_HEIGHT * SENSOR_WIDTH;
+    config->mismatch_weight = 1.0;
+    config->top_noise_weight = 0.5;
+    config->bottom_noise_weight = 0.5;
+    config->slope_weight = 2.0;
+    return FPC_OK;
+}
+
+/* Standard deviation of the pixels in rows first to end - 1. */
+static double rows_deviation(const uint8_t *image, uint32_t width, uint32_t first, uint32_t end)
+{
+    size_t i, n = (size_t)(end - first) * width;
+    double sum = 0, squares = 0, mean;
+    if (n == 0)
+        return 0;
+    for (i = (size_t)first * width; i < (size_t)end * width; i++) {
+        sum += image[i];
+        squares += (double)image[i] * image[i];
+    }
+    mean = sum / n;
+    return sqrt(fmax(squares / n - mean * mean, 0));
+}
+
+int pixel_calibration_test(const uint8_t *image, fpc_pixel_calibration_config_t *config,
+                           fpc_pixel_calibration_result_t *result)
+{
+    uint32_t r, c, h, w;
+    double row_index_mean, covariance = 0, variance = 0;
+
+    if (!image || !config || !result)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(result, 0, sizeof *result);
+    h = config->area_height;
+    w = config->area_width;
+    if (h == 0 || w == 0)
+        return FPC_PT_WRONG_INPUT_PARAMETER;
+    result->mismatch = rows_deviation(image, w, 0, h);
+    result->top_noise = rows_deviation(image, w, 0, h / 2);
+    result->bottom_noise = rows_deviation(image, w, h / 2, h);
+
+    /* Least-squares slope of the row means over the row index; the offsets from the mean row
+     * index add up to 0, so the row means need no centring. */
+    row_index_mean = (h - 1) / 2.0;
+    for (r = 0; r < h; r++) {
+        double row_mean = 0;
+        for (c = 0; c < w; c++)
+            row_mean += image[r * w + c] / (double)w;
+        covariance += (r - row_index_mean) * row_mean;
+        variance += (r - row_index_mean) * (r - row_index_mean);
+    }
+    result->slope = variance > 0 ? covariance / variance : 0;
+    result->performance_indicator = config->mismatch_weight * result->mismatch
+                                    + config->top_noise_weight * result->top_noise
+                                    + config->bottom_noise_weight * result->bottom_noise
+                                    + config->slope_weight * fabs(result->slope);
     return FPC_OK;
 }
