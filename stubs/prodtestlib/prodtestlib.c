@@ -231,6 +231,15 @@ static uint32_t median_flags(const median_window_t *window, uint32_t type, uint3
     return type == 0 ? FPC_TYPE1_MEDIAN_ERROR : FPC_TYPE2_MEDIAN_ERROR;
 }
 
+/* Zeroes a config; undefined_code where the product is undefined. */
+static int init_config(void *config, size_t size, int product_type, int undefined_code)
+{
+    if (!config)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    memset(config, 0, size);
+    return product_type == FPC_PRODUCT_TYPE_UNDEFINED ? undefined_code : FPC_OK;
+}
+
 /* The modelled sensor's geometry, 2 x 2 sub-areas, and its default limits. */
 static void init_geometry(cb_geometry_t *g)
 {
@@ -263,12 +272,10 @@ static void init_windows(median_window_t window[2][2])
 
 int init_checkerboard_test(fpc_checkerboard_config_t *config, int product_type, uint16_t hwid)
 {
+    int rc = init_config(config, sizeof *config, product_type, FPC_UNDEFINED_SENSOR);
     (void)hwid;
-    if (!config)
-        return FPC_INPUT_PARAMETER_IS_NULL;
-    memset(config, 0, sizeof *config);
-    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
-        return FPC_UNDEFINED_SENSOR;
+    if (rc != FPC_OK)
+        return rc;
     init_geometry(&config->g);
     init_windows(config->window);
     return FPC_OK;
@@ -336,12 +343,10 @@ int checkerboard_combined_test(const uint8_t *image, const uint8_t *image_invert
 int init_gradient_checkerboard_test(fpc_gradient_checkerboard_config_t *config, int product_type,
                                     uint16_t hwid)
 {
+    int rc = init_config(config, sizeof *config, product_type, FPC_UNDEFINED_SENSOR);
     (void)hwid;
-    if (!config)
-        return FPC_INPUT_PARAMETER_IS_NULL;
-    memset(config, 0, sizeof *config);
-    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
-        return FPC_UNDEFINED_SENSOR;
+    if (rc != FPC_OK)
+        return rc;
     init_geometry(&config->g);
     init_windows(config->window);
     config->histogram_slot_length = 4;
@@ -421,11 +426,9 @@ typedef struct {
 
 int init_image_quality_test(fpc_imagequality_config_t *config, int product_type)
 {
-    if (!config)
-        return FPC_INPUT_PARAMETER_IS_NULL;
-    memset(config, 0, sizeof *config);
-    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
-        return FPC_IMAGE_QUALITY_SETTINGS_NOT_FOUND;
+    int rc = init_config(config, sizeof *config, product_type, FPC_IMAGE_QUALITY_SETTINGS_NOT_FOUND);
+    if (rc != FPC_OK)
+        return rc;
     config->image_quality_settings.mNLines = SENSOR_HEIGHT;
     config->image_quality_settings.mThreshold = 10.0f;
     config->image_quality_settings.mLRRThreshold = 0.0f;
@@ -767,11 +770,9 @@ typedef struct {
 
 int init_pixel_calibration_test(fpc_pixel_calibration_config_t *config, int product_type)
 {
-    if (!config)
-        return FPC_INPUT_PARAMETER_IS_NULL;
-    memset(config, 0, sizeof *config);
-    if (product_type == FPC_PRODUCT_TYPE_UNDEFINED)
-        return FPC_UNDEFINED_SENSOR;
+    int rc = init_config(config, sizeof *config, product_type, FPC_UNDEFINED_SENSOR);
+    if (rc != FPC_OK)
+        return rc;
     config->area_height = SENSOR_HEIGHT;
     config->area_width = SENSOR_WIDTH;
     config->pixel_count = SENSOR_HEIGHT * SENSOR_WIDTH;
