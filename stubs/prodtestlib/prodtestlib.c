@@ -127,6 +127,26 @@ static uint32_t hist_median(const uint32_t hist[256], uint32_t n)
     return 0;
 }
 
+/* The median windows that select_test checks, or NULL for WHITE and BLACK; -1 when unknown. */
+static int median_windows(int select_test, median_window_t window[2][2], median_window_t **out)
+{
+    switch (select_test) {
+    case FPC_IMAGE_TEST_CHESS: *out = window[0]; return 0;
+    case FPC_IMAGE_TEST_CHESS_INV: *out = window[1]; return 0;
+    case FPC_IMAGE_TEST_WHITE:
+    case FPC_IMAGE_TEST_BLACK: *out = NULL; return 0;
+    default: return -1;
+    }
+}
+
+/* TYPE1 or TYPE2_MEDIAN_ERROR for a median outside its type's window. */
+static uint32_t median_flags(const median_window_t *window, uint32_t type, uint32_t median)
+{
+    if (!window || (median >= window[type].min && median <= window[type].max))
+        return 0;
+    return type == 0 ? FPC_TYPE1_MEDIAN_ERROR : FPC_TYPE2_MEDIAN_ERROR;
+}
+
 /* Pixel (r, c) is type1 (0) where r + c is even, type2 (1) otherwise. */
 #define PIXEL_TYPE(r, c) (((r) + (c)) & 1u)
 
@@ -134,23 +154,31 @@ typedef struct {
     uint32_t slots;
     uint32_t median[2][MAX_SIDE]; /* per type, per slot of rows */
     uint32_t mean[2], deviation_max[2];
-    uint32_t pixel_errors, sub_area_errors, dead_pixel_flags;
+    uint32_t pixel_errors, sub_area_errors;
+    uint32_t flags; /* median flags of every slot and the dead pixel flags */
     uint8_t errors_per_row[MAX_SIDE], errors_per_col[MAX_SIDE];
 } cb_analysis_t;
 
 /*
- * The checkerboard computation: each type's median per slot of slot_length rows, each pixel's
- * deviation from its type's median in its slot, the pixel errors (deviation above
- * max_deviation), the sub-areas holding one, and the dead pixel flags.
+ * The checkerboard computation: each type's median per slot of slot_length rows, checked
+ * against select_test's window, each pixel's deviation from its type's median in its slot, the
+ * pixel errors (deviation above max_deviation), the sub-areas holding one, and the dead pixel
+ * flags.
  */
-static int cb_analyse(const uint8_t *image, const cb_geometry_t *g, uint32_t slot_length,
+static int cb_analyse(const uint8_t *image, int select_test, median_window_t windows[2][2],
+                      const cb_geometry_t *g, uint32_t slot_length,
                       cb_analysis_t *a, dead_pixels_info_t *list, uint32_t capacity)
 {
+    median_window_t *window;
     uint32_t r, c, t, s, k, h = g->area_height, w = g->area_width;
     uint64_t sum[2] = {0, 0};
     uint32_t n_all[2] = {0, 0};
     uint8_t *is_error;
 
+    if (!image)
+        return FPC_INPUT_PARAMETER_IS_NULL;
+    if (median_windows(select_test, windows, &window) < 0)
+        return FPC_WRONG_CHECKERBOARD_TYPE;
     if (h == 0 || w == 0 || h > MAX_SIDE || w > MAX_SIDE || slot_length == 0)
         return FPC_PT_WRONG_INPUT_PARAMETER;
     is_error = calloc((size_t)h * w, 1);
@@ -170,6 +198,7 @@ static int cb_analyse(const uint8_t *image, const cb_geometry_t *g, uint32_t slo
             }
         for (t = 0; t < 2; t++) {
             a->median[t][s] = hist_median(hist[t], n[t]);
+            a->flags |= median_flags(window, t, a->median[t][s]);
             n_all[t] += n[t];
         }
     }
@@ -205,30 +234,10 @@ static int cb_analyse(const uint8_t *image, const cb_geometry_t *g, uint32_t slo
     free(is_error);
 
     if (a->pixel_errors > g->pixel_errors_upper_limit)
-        a->dead_pixel_flags |= FPC_NBR_DEAD_PIXEL_ERROR;
+        a->flags |= FPC_NBR_DEAD_PIXEL_ERROR;
     if (a->sub_area_errors > g->sub_areas_errors_upper_limit)
-        a->dead_pixel_flags |= FPC_NBR_DEAD_PIXEL_FD_ERROR;
+        a->flags |= FPC_NBR_DEAD_PIXEL_FD_ERROR;
     return FPC_OK;
-}
-
-/* The median windows that select_test checks, or NULL for WHITE and BLACK; -1 when unknown. */
-static int median_windows(int select_test, median_window_t window[2][2], median_window_t **out)
-{
-    switch (select_test) {
-    case FPC_IMAGE_TEST_CHESS: *out = window[0]; return 0;
-    case FPC_IMAGE_TEST_CHESS_INV: *out = window[1]; return 0;
-    case FPC_IMAGE_TEST_WHITE:
-    case FPC_IMAGE_TEST_BLACK: *out = NULL; return 0;
-    default: return -1;
-    }
-}
-
-/* TYPE1 or TYPE2_MEDIAN_ERROR for a median outside its type's window. */
-static uint32_t median_flags(const median_window_t *window, uint32_t type, uint32_t median)
-{
-    if (!window || (median >= window[type].min && median <= window[type].max))
-        return 0;
-    return type == 0 ? FPC_TYPE1_MEDIAN_ERROR : FPC_TYPE2_MEDIAN_ERROR;
 }
 
 /* Zeroes a config; undefined_code where the product is undefined. */
@@ -286,15 +295,13 @@ static int cb_test(const uint8_t *image, int select_test, fpc_checkerboard_confi
                    fpc_checkerboard_result_t *result, dead_pixels_info_t *list, uint32_t capacity)
 {
     cb_analysis_t a;
-    median_window_t *window;
     int rc;
 
-    if (!image || !config || !result)
+    if (!config || !result)
         return FPC_INPUT_PARAMETER_IS_NULL;
     memset(result, 0, sizeof *result);
-    if (median_windows(select_test, config->window, &window) < 0)
-        return FPC_WRONG_CHECKERBOARD_TYPE;
-    rc = cb_analyse(image, &config->g, config->g.area_height, &a, list, capacity);
+    rc = cb_analyse(image, select_test, config->window, &config->g, config->g.area_height, &a,
+                    list, capacity);
     if (rc != FPC_OK)
         return rc;
     result->pixel_errors = a.pixel_errors;
@@ -305,8 +312,7 @@ static int cb_test(const uint8_t *image, int select_test, fpc_checkerboard_confi
     result->type2_mean = a.mean[1];
     result->type1_deviation_max = a.deviation_max[0];
     result->type2_deviation_max = a.deviation_max[1];
-    result->result = a.dead_pixel_flags | median_flags(window, 0, a.median[0][0])
-                     | median_flags(window, 1, a.median[1][0]);
+    result->result = a.flags;
     result->pass = result->result == 0;
     memcpy(result->pixel_errors_per_row, a.errors_per_row, sizeof a.errors_per_row);
     memcpy(result->pixel_errors_per_col, a.errors_per_col, sizeof a.errors_per_col);
@@ -361,24 +367,21 @@ int gradient_checkerboard_test(const uint8_t *image, int select_test,
                                dead_pixels_info_t *dead_pixels_list)
 {
     cb_analysis_t a;
-    median_window_t *window;
     dead_pixels_info_t *list;
     uint32_t t, s, lowest[2], highest[2];
     int rc;
 
-    if (!image || !config || !result)
+    if (!config || !result)
         return FPC_INPUT_PARAMETER_IS_NULL;
     memset(result, 0, sizeof *result);
-    if (median_windows(select_test, config->window, &window) < 0)
-        return FPC_WRONG_CHECKERBOARD_TYPE;
     rc = dead_pixel_list(dead_pixels_list, &list);
     if (rc == FPC_OK)
-        rc = cb_analyse(image, &config->g, config->histogram_slot_length, &a, list,
-                        list ? list->list_max_size : 0);
+        rc = cb_analyse(image, select_test, config->window, &config->g,
+                        config->histogram_slot_length, &a, list, list ? list->list_max_size : 0);
     if (rc != FPC_OK)
         return rc;
 
-    result->result = a.dead_pixel_flags;
+    result->result = a.flags;
     for (t = 0; t < 2; t++) {
         lowest[t] = highest[t] = a.median[t][0];
         for (s = 0; s < a.slots; s++) {
@@ -386,7 +389,6 @@ int gradient_checkerboard_test(const uint8_t *image, int select_test,
                 lowest[t] = a.median[t][s];
             if (a.median[t][s] > highest[t])
                 highest[t] = a.median[t][s];
-            result->result |= median_flags(window, t, a.median[t][s]);
         }
         if (highest[t] - lowest[t] > config->histogram_deviation)
             result->result |= FPC_HISTOGRAM_MEDIAN_ERROR;
