@@ -109,8 +109,9 @@ namespace ProdTestLibNet {
       public byte type2_max_histogram_median;
       public uint result;
       /// <summary>
-      /// With no MarshalAs attribute this bool marshals as a four-byte Win32 BOOL.
+      /// U1 makes this a one-byte bool to match the native layout.
       /// </summary>
+      [MarshalAs(UnmanagedType.U1)]
       public bool pass;
     }
 

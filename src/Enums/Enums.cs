@@ -4,9 +4,7 @@ using System.Runtime.InteropServices;
 namespace ProdTestLibNet.Enums
 {
     /// <summary>
-    /// The first four values are single bits and can be combined. FPC_HISTOGRAM_MEDIAN_ERROR is 22,
-    /// which is binary 10110: it overlaps bits 1 and 2, so a HasFlag test on it also matches
-    /// combinations of the other flags.
+    /// Each value is a single bit, so the values can be combined.
     /// </summary>
     [Flags]
     public enum fpc_checkerboard_error_type_t
@@ -15,7 +13,7 @@ namespace ProdTestLibNet.Enums
         FPC_TYPE2_MEDIAN_ERROR = (1 << 1),
         FPC_NBR_DEAD_PIXEL_ERROR = (1 << 2),
         FPC_NBR_DEAD_PIXEL_FD_ERROR = (1 << 3),
-        FPC_HISTOGRAM_MEDIAN_ERROR = 22
+        FPC_HISTOGRAM_MEDIAN_ERROR = (1 << 4)
     };
 
     public enum fpc_checkerboard_t

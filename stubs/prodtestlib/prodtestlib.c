@@ -25,7 +25,7 @@ enum {
 enum {
     FPC_TYPE1_MEDIAN_ERROR = 1 << 0, FPC_TYPE2_MEDIAN_ERROR = 1 << 1,
     FPC_NBR_DEAD_PIXEL_ERROR = 1 << 2, FPC_NBR_DEAD_PIXEL_FD_ERROR = 1 << 3,
-    FPC_HISTOGRAM_MEDIAN_ERROR = 22
+    FPC_HISTOGRAM_MEDIAN_ERROR = 1 << 4
 };
 
 /* fpc_checkerboard_t */
@@ -86,7 +86,7 @@ typedef struct {
     uint8_t type1_min_histogram_median, type2_min_histogram_median;
     uint8_t type1_max_histogram_median, type2_max_histogram_median;
     uint32_t result;
-    int32_t pass;
+    uint8_t pass;
 } fpc_gradient_checkerboard_result_t;
 
 /* Adds a pixel index to a dead pixel list once, up to capacity entries. */

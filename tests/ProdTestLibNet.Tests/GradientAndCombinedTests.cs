@@ -84,6 +84,7 @@ public unsafe class GradientAndCombinedTests
         Assert.Equal(2u, result.pixel_errors);
         Assert.Equal(1u, result.sub_area_errors);
         Assert.Equal(fpc_checkerboard_error_type_t.FPC_HISTOGRAM_MEDIAN_ERROR, (fpc_checkerboard_error_type_t)result.result);
+        Assert.False(((fpc_checkerboard_error_type_t)result.result).HasFlag(fpc_checkerboard_error_type_t.FPC_TYPE2_MEDIAN_ERROR));
         Assert.False(result.pass);
         Assert.Equal(2, dead.num_dead_pixels);
         Assert.Equal(new ushort[] { 1, 85 }, list.Take(2));
